@@ -56,6 +56,8 @@ namespace MoneyBabySample
             // This will let Authorize.Net know that this is a sample and will not 
             // perform the transaction against a production credit card account.
             payment.GatewaySettings.TestMode = true;            
+            // Points the test URL elsewhere, such as a stand-in on this machine; empty keeps the gateway's default.
+            payment.GatewaySettings.UrlTest = Environment.GetEnvironmentVariable("MONEYBABY_URL_TEST") ?? string.Empty;
             
             //////////////////////////////////////////////////////////////////////////////////
             // Credit Card Data
@@ -113,7 +115,7 @@ namespace MoneyBabySample
                             Console.WriteLine("ERROR:");
                             break;
                             
-                        case TorriTra.MoneyBaby.TransactionMessageType.Info:
+                        case TorriTra.MoneyBaby.TransactionMessageType.Information:
                             Console.WriteLine("INFO:");
                             break;
                             
