@@ -70,15 +70,18 @@ namespace TorriTra.MoneyBaby.Tests
         [Theory]
         [InlineData( "2", "N", "N", TransactionMessageType.Warning, "Transaction not approved: declined", " [AVS - Address does not match, zip code does not match]", " [CVV - No match]" )]
         [InlineData( "3", "Q", "", TransactionMessageType.Error, "Transaction error: declined", " [AVS - Unknown Response Code]", " [CVV - Unknown Response Code]" )]
-        public void DeclinesAndErrorsFail( string responseCode, string avs, string cvv, TransactionMessageType type, string message, string avsText, string cvvText )
+        public void LiveDeclinesAndErrorsFail( string responseCode, string avs, string cvv, TransactionMessageType type, string message, string avsText, string cvvText )
         {
             using ( TestServer server = new TestServer( Path, Reply( responseCode, "2", "declined", "", avs, "0", cvv ) ) )
             {
-                PaymentData data = TestServer.NewPayment( server.Url );
+                PaymentData data = TestServer.NewPayment( TestServer.UnreachableUrl() );
+                data.GatewaySettings.TestMode = false;
+                data.GatewaySettings.UrlLive = server.Url;
                 data.CardData.SecurityCode = string.Empty;
 
                 Assert.False( new AuthorizeNet().Charge( data ) );
 
+                Assert.Equal( "FALSE", server.Form["x_test_request"] );
                 Assert.Null( server.Form["x_card_code"] );
                 Assert.False( data.TransactionResult.Suceeded );
                 Assert.Equal( "declined", data.TransactionResult.ResponseCodeDescription );
@@ -87,17 +90,6 @@ namespace TorriTra.MoneyBaby.Tests
                 Assert.Equal( avsText, data.TransactionResult.AVSCodeDescription );
                 Assert.Equal( cvvText, data.TransactionResult.CVVCodeDescription );
             }
-        }
-
-        [Fact]
-        public void UnreachableServerIsReportedNotThrown()
-        {
-            PaymentData data = TestServer.NewPayment( TestServer.UnreachableUrl() );
-
-            Assert.False( new AuthorizeNet().Charge( data ) );
-
-            Assert.False( data.TransactionResult.Suceeded );
-            Assert.StartsWith( "Unknown Payment Error: ", data.TransactionResult.Messages[0].Description );
         }
     }
 }

@@ -28,6 +28,20 @@ namespace TorriTra.MoneyBaby.Tests
         }
 
         [Theory]
+        [InlineData( CreditCardProcessorType.AuthorizeNet )]
+        [InlineData( CreditCardProcessorType.LinkPointConnect )]
+        public void UnreachableServerIsReportedNotThrown( CreditCardProcessorType processorType )
+        {
+            PaymentData data = TestServer.NewPayment( TestServer.UnreachableUrl() );
+
+            Assert.False( new CreditCardProcessor( processorType ).Charge( data ) );
+
+            Assert.False( data.TransactionResult.Suceeded );
+            Assert.StartsWith( "Unknown Payment Error: ", data.TransactionResult.Messages[0].Description );
+            Assert.Equal( TransactionMessageType.Error, data.TransactionResult.Messages[0].MessageType );
+        }
+
+        [Theory]
         [InlineData( "1", "Success!" )]
         [InlineData( "3", "Failed!\nThe credit card number is invalid.\nERROR:\nTransaction error: The credit card number is invalid.\n" )]
         public void SampleChargesThroughTheUrlInItsEnvironment( string responseCode, string expected )

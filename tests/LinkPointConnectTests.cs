@@ -93,17 +93,5 @@ namespace TorriTra.MoneyBaby.Tests
                 Assert.Null( server.Form["cvm"] );
             }
         }
-
-        [Fact]
-        public void UnreachableServerIsReportedNotThrown()
-        {
-            PaymentData data = TestServer.NewPayment( TestServer.UnreachableUrl() );
-
-            Assert.False( new LinkPointConnect().Charge( data ) );
-
-            Assert.False( data.TransactionResult.Suceeded );
-            Assert.StartsWith( "Unknown Payment Error: ", data.TransactionResult.Messages[0].Description );
-            Assert.Equal( TransactionMessageType.Error, data.TransactionResult.Messages[0].MessageType );
-        }
     }
 }

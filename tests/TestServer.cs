@@ -30,11 +30,9 @@ namespace TorriTra.MoneyBaby.Tests
 
         public string Url { get; }
 
-        public string Reply { get; set; }
+        public string Reply { get; }
 
         public NameValueCollection Form { get; private set; } = new NameValueCollection();
-
-        public string Body { get; private set; } = string.Empty;
 
         /// <summary>
         /// A URL on 127.0.0.1 that nothing listens on.
@@ -107,10 +105,9 @@ namespace TorriTra.MoneyBaby.Tests
 
                 using ( StreamReader reader = new StreamReader( context.Request.InputStream ) )
                 {
-                    Body = reader.ReadToEnd();
+                    Form = HttpUtility.ParseQueryString( reader.ReadToEnd() );
                 }
 
-                Form = HttpUtility.ParseQueryString( Body );
                 byte[] reply = Encoding.UTF8.GetBytes( Reply );
                 context.Response.OutputStream.Write( reply, 0, reply.Length );
                 context.Response.Close();
