@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using TorriTra.MoneyBaby;
@@ -24,6 +25,28 @@ namespace TorriTra.MoneyBaby.Tests
                 Assert.True( new CreditCardProcessor( processorType ).Charge( TestServer.NewPayment( server.Url ) ) );
 
                 Assert.Equal( type, server.Form[typeField] );
+            }
+        }
+
+        [Theory]
+        [InlineData( CreditCardProcessorType.AuthorizeNet, AuthorizeNetTests.Path, "x_amount" )]
+        [InlineData( CreditCardProcessorType.LinkPointConnect, "/lpcentral/servlet/lppay", "chargetotal" )]
+        public void AmountIsSentWithAPointUnderACommaCulture( CreditCardProcessorType processorType, string path, string amountField )
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo( "de-DE" );
+            try
+            {
+                using ( TestServer server = new TestServer( path, string.Empty ) )
+                {
+                    new CreditCardProcessor( processorType ).Charge( TestServer.NewPayment( server.Url ) );
+
+                    Assert.Equal( "12.34", server.Form[amountField] );
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

@@ -195,7 +195,7 @@ namespace TorriTra.MoneyBaby.Gateways
                     this.AppendField( sb, "x_card_code", data.CardData.SecurityCode );
                 }
 
-                this.AppendField( sb, "x_amount", data.Transaction.Amount.ToString() );
+                this.AppendField( sb, "x_amount", data.Transaction.Amount.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
                 this.AppendField( sb, "x_description", data.Transaction.MerchantDescription );
                 this.AppendField( sb, "x_invoice_num", data.Transaction.MerchantInvoiceNumber );
                 this.AppendField( sb, "x_first_name", data.Customer.FirstName );

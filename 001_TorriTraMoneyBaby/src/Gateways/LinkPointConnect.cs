@@ -200,7 +200,7 @@ namespace TorriTra.MoneyBaby.Gateways
                 sb.Append( this.SafeWriteString( data.GatewaySettings.Username.Trim() ) );
 
                 sb.Append( "&chargetotal=" );
-                sb.Append( this.SafeWriteString( data.Transaction.Amount.ToString() ) );
+                sb.Append( this.SafeWriteString( data.Transaction.Amount.ToString( System.Globalization.CultureInfo.InvariantCulture ) ) );
 
                 sb.Append( "&addr=" );
                 sb.Append( this.SafeWriteString( data.Customer.AddressLine1 ) );
