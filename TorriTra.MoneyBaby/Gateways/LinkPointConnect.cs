@@ -146,8 +146,8 @@ namespace TorriTra.MoneyBaby.Gateways
             try
             {
                 // figure out the URL to send the transaction to
-                string liveUrl = data.GatewaySettings.UrlLive.ToString();
-                string testUrl = data.GatewaySettings.UrlTest.ToString();
+                string liveUrl = data.GatewaySettings.UrlLive;
+                string testUrl = data.GatewaySettings.UrlTest;
 
                 // Settings with no URL fall back to the default live and staging endpoints;
                 // TestMode then picks between the two.
@@ -183,16 +183,13 @@ namespace TorriTra.MoneyBaby.Gateways
                     month = data.CardData.ExpirationMonth.ToString();
                 }
 
-                string year = string.Empty;
-                year = data.CardData.ExpirationYear.ToString();
+                string year = data.CardData.ExpirationYear.ToString();
                 
                 #endregion
 
                 #region format request string
 
                 StringBuilder sb = new StringBuilder();
-
-                string Request = string.Empty;
 
                 sb.Append( "storename=" );
                 // Each value is URL-encoded so that '&' or '=' in customer data cannot break the
@@ -396,11 +393,10 @@ namespace TorriTra.MoneyBaby.Gateways
 
                 sb.Append( "&txnorg=eci" );
 
-                Request = sb.ToString();
                 #endregion
 
                 // send the credit card process request to the linkpoint server
-                string httpresponse = Utilities.SendRequestByPost( url, Request );
+                string httpresponse = Utilities.SendRequestByPost( url, sb.ToString() );
 
                 string approvalCode = Utilities.GetInputTagValueFromtHtmlString( httpresponse, "approval_code" );
 
